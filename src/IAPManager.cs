@@ -46,7 +46,7 @@ public class IAPManager : MonoBehaviour,IStoreListener
 		arrayPriceText[2].text = GameSetting.localPriceArray[5];
 		arrayPriceText[3].text = GameSetting.localPriceArray[6];
 		arrayPriceText[4].text = GameSetting.localPriceArray[7];
-		arrayPriceText[5].text = GameSetting.localPriceArray[7];
+		arrayPriceText[5].text = GameSetting.localPriceArray[8];
 		 
         if (m_StoreController == null)
         {
@@ -171,7 +171,7 @@ public class IAPManager : MonoBehaviour,IStoreListener
                 GameConstan.AddGem(1000);
                 SoundManager.instance.Sound_BuyIAP();
                 break;
-			case "btnBuyStarterPack":
+			case "com.cook.cookinggames3.beginnerpack":
                 GameConstan.AddCoin(4000);
                 GameConstan.AddGem(25);
 				PlayerPrefs.SetInt("is_buy_starter_pack",1);
@@ -351,6 +351,12 @@ public class IAPManager : MonoBehaviour,IStoreListener
         {
             Debug.Log(string.Format("Success Purchase: Product: '{0}'", args.purchasedProduct.definition.id));
             addCoinGem("com.cook.cookinggames3.megachefpack");
+
+        }
+        else if (String.Equals(args.purchasedProduct.definition.id, "com.cook.cookinggames3.beginnerpack", StringComparison.Ordinal))
+        {
+            Debug.Log(string.Format("Success Purchase: Product: '{0}'", args.purchasedProduct.definition.id));
+            addCoinGem("com.cook.cookinggames3.beginnerpack");
 
         }
 

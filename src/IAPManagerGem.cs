@@ -48,7 +48,7 @@ public class IAPManagerGem : MonoBehaviour, IStoreListener
         arrayPriceText[2].text = GameSetting.localPriceArray[2];
         arrayPriceText[3].text = GameSetting.localPriceArray[6];
         arrayPriceText[4].text = GameSetting.localPriceArray[7];
-        arrayPriceText[5].text = GameSetting.localPriceArray[7];
+        arrayPriceText[5].text = GameSetting.localPriceArray[8];
     }
 
 
@@ -171,6 +171,12 @@ public class IAPManagerGem : MonoBehaviour, IStoreListener
 
                 GameConstan.AddCoin(200000);
                 GameConstan.AddGem(1000);
+                SoundManager.instance.Sound_BuyIAP();
+                break;
+            case "com.cook.cookinggames3.beginnerpack":
+                GameConstan.AddCoin(4000);
+                GameConstan.AddGem(25);
+                PlayerPrefs.SetInt("is_buy_starter_pack", 1);
                 SoundManager.instance.Sound_BuyIAP();
                 break;
 
@@ -331,6 +337,11 @@ public class IAPManagerGem : MonoBehaviour, IStoreListener
         {
             Debug.Log(string.Format("Success Purchase: Product: '{0}'", args.purchasedProduct.definition.id));
             addCoinGem("com.cook.cookinggames3.megachefpack");
+        }
+        else if (String.Equals(args.purchasedProduct.definition.id, "com.cook.cookinggames3.beginnerpack", StringComparison.Ordinal))
+        {
+            Debug.Log(string.Format("Success Purchase: Product: '{0}'", args.purchasedProduct.definition.id));
+            addCoinGem("com.cook.cookinggames3.beginnerpack");
         }
         else
         {
