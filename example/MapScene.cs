@@ -172,7 +172,7 @@ public class MapScene
         else
         {
             var button = shop.transform.FindChild(action);
-            if (button == null || target == "starter")
+            if (button == null)
                 return false;
             EventSystem.current.currentSelectedGameObject = button.gameObject;
             return Call(shop, "buyIAPs", action);
