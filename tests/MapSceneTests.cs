@@ -211,6 +211,7 @@ public class MapSceneTests
         Assert.Equal("Star/tran", Find("LevelPopup/Star3").GetComponent<Image>().sprite.name);
         Assert.Equal((3, 1, 1, 2), (GameSetting.Round_Pan_Num, GameSetting.Dish_Bugger_Num, GameSetting.Square_Pan_Num, GameSetting.Dish_Hotdog_Num));
         Assert.False(Find("LevelPopup/ButtonUpgrade").activeSelf);
+        Assert.True(Find("LevelPopup/LockUpgrade").activeSelf);
     }
 
     [Fact]
